@@ -1,0 +1,7 @@
+/* SKELETON */
+namespace Installer.Commands
+{
+    public class RelayCommand
+    {
+    }
+}

@@ -1,0 +1,11 @@
+/* SKELETON */
+namespace Installer.DataModels
+{
+    public class PhotolemurUserData
+    {
+        public string Email { get; set; }
+        public string Code { get; set; }
+        public string Hash { get; set; }
+        public int HwIdGenerationMethod { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * The action the installer carries out.
+ */
+namespace Installer.Enums
+{
+    public enum InstallActionEnum
+    {
+        Install,
+        Update,
+        Repair,
+        Uninstall
+    }
+}

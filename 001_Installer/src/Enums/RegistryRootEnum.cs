@@ -1,0 +1,14 @@
+/*
+ * The registry hives RegistryHelper reaches.
+ */
+namespace Installer.Enums
+{
+    public enum RegistryRootEnum
+    {
+        HKCR,
+        HKCC,
+        HKCU,
+        HKLM,
+        HKU
+    }
+}

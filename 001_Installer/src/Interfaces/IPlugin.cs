@@ -1,0 +1,8 @@
+/* SKELETON */
+namespace Installer.Interfaces
+{
+    public interface IPlugin
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,11 @@
+/* SKELETON */
+using System.Collections.Generic;
+namespace Installer.Interfaces
+{
+    public interface IPluginService
+    {
+        IEnumerable<IPlugin> GetPluginCollection();
+        void InstallPlugins(string appExePath);
+        void UninstallPlugins(string appExePath);
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The installer's message box window.
+ */
+namespace Installer.Interfaces.Views
+{
+    public interface ICustomMessageBoxView : IView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+/* SKELETON */
+using Installer.Models;
+namespace Installer.ViewModels
+{
+    public class CompleteViewModel
+    {
+        public CompleteViewModel(InstallerModel installerModel) { }
+
+    }
+}
