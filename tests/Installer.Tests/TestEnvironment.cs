@@ -38,6 +38,8 @@ namespace Installer.Tests
             });
             container.RegisterInstance(Urls);
             IoCContainer.Init(container);
+            // The saved user data must be in place before SettingsHelper.Instance is first read.
+            UserDataTests.LoadSavedUserData();
         }
 
         /// <summary>

@@ -1,7 +1,28 @@
-/* SKELETON */
+/*
+ * A command for the views' buttons that runs one action; it can always execute.
+ */
+using System;
+using System.Windows.Input;
+
 namespace Installer.Commands
 {
-    public class RelayCommand
+    public class RelayCommand : ICommand
     {
+        private readonly Action _execute;
+
+        public RelayCommand(Action execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute();
     }
 }

@@ -1,4 +1,6 @@
-/* SKELETON */
+/*
+ * The saved activation data of the other bundle (its User.bin), with its hardware-id method number.
+ */
 namespace Installer.DataModels
 {
     public class PhotolemurUserData

@@ -1,6 +1,10 @@
-/* SKELETON */
+/*
+ * The user's saved activation data as the installed application writes it (User.bin), and the
+ * hardware-id generator its method number stands for.
+ */
 using System.Xml.Serialization;
 using Installer.Helpers.HardwareID;
+
 namespace Installer.DataModels
 {
     public class UserData
@@ -9,8 +13,17 @@ namespace Installer.DataModels
         public string ActivationCode { get; set; }
         public string Hash { get; set; }
         public int HwIdGenerationMethod { get; set; }
+
         [XmlIgnore]
         public HardwareIDGenerator HardwareIDGenerator { get; set; }
-        public void CopyTo(UserData userData) => throw new System.NotImplementedException();
+
+        public void CopyTo(UserData userData)
+        {
+            userData.Email = Email;
+            userData.ActivationCode = ActivationCode;
+            userData.Hash = Hash;
+            userData.HwIdGenerationMethod = HwIdGenerationMethod;
+            userData.HardwareIDGenerator = HardwareIDGenerator;
+        }
     }
 }

@@ -1,4 +1,7 @@
-/* SKELETON */
+/*
+ * The older saved activation data (UserSettings.xml, User.dat); IsExtended tells the extended
+ * hardware-id method from the first one.
+ */
 namespace Installer.DataModels
 {
     public class UserSettings

@@ -1,5 +1,8 @@
-/* SKELETON */
+/*
+ * Lists, installs and uninstalls the plugins that ship with the application.
+ */
 using System.Collections.Generic;
+
 namespace Installer.Interfaces
 {
     public interface IPluginService

@@ -309,6 +309,7 @@ namespace Installer.Models
         {
             _registryData = RegistryHelper.GetRegistryDataModel(ApplicationHelper.Data.Custom.ManufacturerName,
                 ApplicationHelper.Data.Custom.ApplicationName);
+            _registryData.Extensions = ApplicationHelper.Data.Custom.Extensions;
 
             InstalledVersion = _registryData.IsInstalled ? _registryData.InstalledVersion  
                                                          : _registryData.Legacy.IsInstalled ? DefaultLegacyAppVersion : null;
