@@ -52,6 +52,11 @@ namespace Installer.Tests
                 {
                     key.SetValue("regarp", new[] { $"{{old-{App}}}" }, RegistryValueKind.MultiString);
                 }
+                // Another application's data under the shared extension key
+                using (var key = Registry.ClassesRoot.CreateSubKey(@".regtestext\OpenWithProgids"))
+                {
+                    key.SetValue("other.app", string.Empty);
+                }
 
                 var data = RegistryHelper.GetRegistryDataModel(Maker, App);
                 Assert.False(data.IsInstalled);
@@ -85,7 +90,8 @@ namespace Installer.Tests
                 var removed = RegistryHelper.GetRegistryDataModel(Maker, App);
                 Assert.False(removed.IsInstalled);
                 Assert.NotEqual(folder, removed.InstallFolderPath);
-                Assert.Null(Registry.ClassesRoot.OpenSubKey(".regtestext"));
+                Assert.Null(Registry.ClassesRoot.OpenSubKey(".regtestext").GetValue(""));
+                Assert.Equal(new[] { "other.app" }, Registry.ClassesRoot.OpenSubKey(@".regtestext\OpenWithProgids").GetValueNames());
                 Assert.Null(Registry.ClassesRoot.OpenSubKey(Maker + "." + App));
             }
             finally

@@ -107,25 +107,28 @@ namespace Installer.Helpers
         private static void DeleteSubkeyTree(RegistryRootEnum root, string subKey)
         {
             // Existence is checked first because DeleteSubKeyTree throws when the subkey is
-            // absent; this lets the remove paths run when some entries are already gone.
-            if (GetRegKey(root, subKey) != null)
+            // absent; this lets the remove paths run when some entries are already gone. The
+            // delete goes through the same 64-bit view as the check.
+            var regKey = GetRegKey(root, subKey);
+            if (regKey != null)
             {
+                regKey.Close();
                 switch (root)
                 {
                     case RegistryRootEnum.HKCU:
-                        Registry.CurrentUser.DeleteSubKeyTree(subKey);
+                        RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64).DeleteSubKeyTree(subKey);
                         break;
                     case RegistryRootEnum.HKCC:
-                        Registry.CurrentConfig.DeleteSubKeyTree(subKey);
+                        RegistryKey.OpenBaseKey(RegistryHive.CurrentConfig, RegistryView.Registry64).DeleteSubKeyTree(subKey);
                         break;
                     case RegistryRootEnum.HKCR:
-                        Registry.ClassesRoot.DeleteSubKeyTree(subKey);
+                        RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry64).DeleteSubKeyTree(subKey);
                         break;
                     case RegistryRootEnum.HKLM:
-                        Registry.LocalMachine.DeleteSubKeyTree(subKey);
+                        RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).DeleteSubKeyTree(subKey);
                         break;
                     case RegistryRootEnum.HKU:
-                        Registry.Users.DeleteSubKeyTree(subKey);
+                        RegistryKey.OpenBaseKey(RegistryHive.Users, RegistryView.Registry64).DeleteSubKeyTree(subKey);
                         break;
                     default:
                         return;
@@ -142,6 +145,7 @@ namespace Installer.Helpers
             {
                 regKey.DeleteValue(value);
             }
+            regKey?.Close();
         }
 
         private static RegistryKey GetRegKey(RegistryRootEnum root, string subKey, bool forCreate = false)
@@ -231,13 +235,14 @@ namespace Installer.Helpers
 
                 var publisher = uninstallSubKey.GetValue("Publisher")?.ToString();
                 var displayName = uninstallSubKey.GetValue("DisplayName")?.ToString();
+                uninstallSubKey.Close();
                 if (!string.IsNullOrEmpty(publisher) &&
                     !string.IsNullOrEmpty(displayName) &&
                     publisher == manufacturerName &&
                     displayName == appName)
                 {
-                    // The first open is read-only, so the key is reopened with the requested
-                    // access and that handle is the one returned.
+                    // The first open is read-only and closed, so the key is reopened with the
+                    // requested access and that handle is the one returned.
                     uninstallSubKey = uninstallKey.OpenSubKey(appKeyName, isWritable); // for writable
                     uninstallKeyList.Add(uninstallSubKey);
                     if (onlyFirst)
@@ -246,30 +251,33 @@ namespace Installer.Helpers
                     }
                 }
             }
+            uninstallKey.Close();
             return uninstallKeyList;
         }
 
         private static string GetUfhArpValueName(string uninstallKeyNodeName)
         {
-            RegistryKey ufhArpKey = GetRegKey(RegistryRootEnum.HKLM, UfhArpKeyName);
-            if (ufhArpKey == null)
+            using (RegistryKey ufhArpKey = GetRegKey(RegistryRootEnum.HKLM, UfhArpKeyName))
             {
+                if (ufhArpKey == null)
+                {
+                    return null;
+                }
+
+                var arpValue = ufhArpKey.GetValueNames();
+
+                foreach (var value in arpValue)
+                {
+                    // Only string-list values count; a value matches when the uninstall key name ends
+                    // with any of its entries, and the first matching value name is returned.
+                    if (ufhArpKey.GetValue(value) is string[] associations &&
+                        associations.Any(h => uninstallKeyNodeName.EndsWith(h)))
+                    {
+                        return value;
+                    }
+                }
                 return null;
             }
-
-            var arpValue = ufhArpKey.GetValueNames();
-
-            foreach (var value in arpValue)
-            {
-                // Only string-list values count; a value matches when the uninstall key name ends
-                // with any of its entries, and the first matching value name is returned.
-                if (ufhArpKey.GetValue(value) is string[] associations &&
-                    associations.Any(h => uninstallKeyNodeName.EndsWith(h)))
-                {
-                    return value;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -316,14 +324,18 @@ namespace Installer.Helpers
             // Get the ProgId
             var progId = GetProgId(manufacturerName, appName);
 
-            // The ProgId tree goes with its icon and command; extension keys are then deleted with
-            // all their subkeys and values, not only the default value SetAssociations wrote.
+            // The ProgId tree goes with its icon and command; of each extension key only the default
+            // value SetAssociations wrote is removed, while it still names this ProgId, so other
+            // handlers' subkeys and values stay.
             DeleteSubkeyTree(RegistryRootEnum.HKCR, progId);
 
             // Delete the set of file type associations with the ProgId
             foreach (var extension in extensions)
             {
-                DeleteSubkeyTree(RegistryRootEnum.HKCR, extension);
+                if (GetValue(RegistryRootEnum.HKCR, extension, string.Empty) == progId)
+                {
+                    RemoveValue(RegistryRootEnum.HKCR, extension, string.Empty);
+                }
             }
 
             // Notify the shell about the changes
@@ -545,6 +557,7 @@ namespace Installer.Helpers
                 {
                     regLegacyData.UfhArpValueNameList.Add(ufhArpValueName);
                 }
+                _32BitKey.Close();
             }
 
             // Every matching 64-bit entry is kept, not just the first, and each is opened
@@ -565,6 +578,7 @@ namespace Installer.Helpers
                     {
                         regLegacyData.UfhArpValueNameList.Add(ufhArpValueName);
                     }
+                    _64BitKey.Close();
                     continue;
                 }
 
@@ -610,11 +624,13 @@ namespace Installer.Helpers
             {
                 return;
             }
-            // The names come from a scan of this same key when the model was built.
+            // The names come from a scan of this same key when the model was built; two legacy
+            // entries can name the same value, so one already deleted is skipped.
             foreach (var ufhArpValueName in data.UfhArpValueNameList)
             {
-                ufhArpKey.DeleteValue(ufhArpValueName);
+                ufhArpKey.DeleteValue(ufhArpValueName, false);
             }
+            ufhArpKey.Close();
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Installer.Helpers
         /// </summary>
         private static readonly Object syncRoot = new Object();
 
-        private static SettingsHelper _instance;
+        private static volatile SettingsHelper _instance;
 
         #endregion
 
@@ -80,9 +80,10 @@ namespace Installer.Helpers
                     {
                         if (_instance == null)
                         {
-                            _instance = new SettingsHelper();
-                            // Init runs once, inside the lock, right after construction.
-                            _instance.Init();
+                            var instance = new SettingsHelper();
+                            // Init runs once, inside the lock, before the instance is published.
+                            instance.Init();
+                            _instance = instance;
                         }
                     }
                 }

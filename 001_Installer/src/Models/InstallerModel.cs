@@ -528,6 +528,12 @@ namespace Installer.Models
                 {
                     _currentFile.IsDownloaded =
                         ResourceHelper.ExportEmbeddedResource(_currentFile.Id, ApplicationHelper.Data.TempFolderPath);
+                    if (!_currentFile.IsDownloaded)
+                    {
+                        OnFatalError($"Can not export [{_currentFile.Id}].");
+
+                        return;
+                    }
                     OnDownloadCompleted();
 
                     return;
@@ -938,8 +944,13 @@ namespace Installer.Models
                     || webEx.Status == WebExceptionStatus.Timeout
                     || webEx.Status == WebExceptionStatus.ConnectFailure)
                 {
-                    ProcessHelper.AskTryAgainConfirmation();
-                    _downloader.StartDownload();
+                    if (ProcessHelper.AskTryAgainConfirmation())
+                    {
+                        _downloader.StartDownload();
+                        return;
+                    }
+
+                    OnFatalError(errorString);
                     return;
                 }
 
@@ -948,7 +959,8 @@ namespace Installer.Models
                     warningMessage = "Failed connect to server. Try again later.".Translate();
                 }
             }
-            else
+
+            if (string.IsNullOrEmpty(warningMessage))
             {
                 warningMessage = "Please check your internet connection and try again.".Translate();
             }
