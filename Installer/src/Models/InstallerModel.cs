@@ -56,7 +56,7 @@ namespace Installer.Models
 
         public IEnumerable<IPlugin> GetPlugins()
         {
-            ReinitPluginSevice();
+            ReinitPluginService();
 
             return _pluginService?.GetPluginCollection() ?? new List<IPlugin>();
         }
@@ -86,11 +86,11 @@ namespace Installer.Models
             long redistLength;
             long dataLength;
 
-            bool isNecessaryNetFrameworkInstalled = !IsNecessaryNetFrameworkInstalled();
+            bool isNetFrameworkMissing = !IsNecessaryNetFrameworkInstalled();
 
             if (ApplicationHelper.Data.IsEmbeddedInstaller)
             {
-                if (isNecessaryNetFrameworkInstalled && !ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.FrameworkZipResourceName, out frameworkLength))
+                if (isNetFrameworkMissing && !ResourceHelper.TryGetEmbeddedResourceLength(ResourceHelper.FrameworkZipResourceName, out frameworkLength))
                 {
                     return false;
                 }
@@ -114,7 +114,7 @@ namespace Installer.Models
 
                 UrlHelper.Init(!ApplicationHelper.Startup.IsUpdate && !(_installAction == InstallActionEnum.Update));
 
-                if (isNecessaryNetFrameworkInstalled && !TryGetExternalFileLength(ExternalFilesEnum.Framework, out frameworkLength))
+                if (isNetFrameworkMissing && !TryGetExternalFileLength(ExternalFilesEnum.Framework, out frameworkLength))
                 {
                     return false;
                 }
@@ -132,7 +132,7 @@ namespace Installer.Models
 
             double extractCoef = 3;
 
-            double downloadCoef = isNecessaryNetFrameworkInstalled ? 3 : 1;
+            double downloadCoef = isNetFrameworkMissing ? 3 : 1;
 
             var framework = (long)(frameworkLength * downloadCoef);
             var redist = (long)(redistLength * extractCoef);
@@ -332,7 +332,7 @@ namespace Installer.Models
             });
         }
 
-        private void ReinitPluginSevice()
+        private void ReinitPluginService()
         {
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
@@ -343,8 +343,7 @@ namespace Installer.Models
 
         private void ShowWindow()
         {
-            Window view = (Window)IoCContainer.Instance.Resolve<IMainView>();
-            view.ShowDialog();
+            IoCContainer.Instance.Resolve<IMainView>().ShowDialog();
         }
 
         private void NavigateToFirstView()
@@ -462,7 +461,7 @@ namespace Installer.Models
                 }
                 case InstallActionEnum.Repair:
                 {
-                    if (!TryRunUninstaler("/repair"))
+                    if (!TryRunUninstaller("/repair"))
                     {
                         BeginInstall();
                     }
@@ -471,7 +470,7 @@ namespace Installer.Models
                 }
                 case InstallActionEnum.Uninstall:
                 {
-                    if (!TryRunUninstaler("/uninstall"))
+                    if (!TryRunUninstaller("/uninstall"))
                     {
                         Uninstall();
                     }
@@ -492,8 +491,8 @@ namespace Installer.Models
                 }
                 else
                 {
-                    string connectionWarningHeader = "We're having trouble installing <AppName>.".Translate().ReplaceAppName();
-                    MessageBox.Show("There isn't enough storage space available to install <AppName>.".Translate().ReplaceAppName(), connectionWarningHeader);
+                    string installWarningHeader = "We're having trouble installing <AppName>.".Translate().ReplaceAppName();
+                    MessageBox.Show("There isn't enough storage space available to install <AppName>.".Translate().ReplaceAppName(), installWarningHeader);
                     OnFatalError("Not enough disk space.");
                 }
             }
@@ -508,9 +507,7 @@ namespace Installer.Models
 
         private void InitFile(ExternalFilesEnum fileId)
         {
-            bool isRepair = ApplicationHelper.Startup.IsRepair || _installAction == InstallActionEnum.Repair;
-
-            _currentFile = new ExternalFileInfo(fileId, _appInstallInfo, _installerInfo, ApplicationHelper.Data.TempFolderPath, _registryData.InstallFolderPath, ApplicationHelper.Data.UninstallerFolderPath, isRepair);
+            _currentFile = new ExternalFileInfo(fileId, _appInstallInfo, _installerInfo, ApplicationHelper.Data.TempFolderPath, _registryData.InstallFolderPath, ApplicationHelper.Data.UninstallerFolderPath, _isRepair);
         }
 
         private void ProcessCurrentFile()
@@ -639,7 +636,7 @@ namespace Installer.Models
 
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
-                ReinitPluginSevice();
+                ReinitPluginService();
 
                 try
                 {
@@ -698,7 +695,7 @@ namespace Installer.Models
 
             if (ApplicationHelper.Data.Settings.IsPlugin)
             {
-                ReinitPluginSevice();
+                ReinitPluginService();
 
                 try
                 {
@@ -717,7 +714,7 @@ namespace Installer.Models
             NavigateToComplete();
         }
 
-        private bool TryRunUninstaler(string commandlineKey)
+        private bool TryRunUninstaller(string commandlineKey)
         {
             string installerPath = ExternalFileInfo.GetFilePath(ApplicationHelper.Data.UninstallerFolderPath,
                 ExternalFilesEnum.Installer);
@@ -801,7 +798,7 @@ namespace Installer.Models
             }
         }
 
-        private void RunInstalledApplication() => ProcessHelper.RunProcessNoAdmin(Path.Combine(_registryData.GetInstalledExePath()));
+        private void RunInstalledApplication() => ProcessHelper.RunProcessNoAdmin(_registryData.GetInstalledExePath());
 
         public async Task Exit()
         {
