@@ -264,16 +264,16 @@ namespace Installer.Helpers
                     return null;
                 }
 
-                var arpValue = ufhArpKey.GetValueNames();
+                var arpValueNames = ufhArpKey.GetValueNames();
 
-                foreach (var value in arpValue)
+                foreach (var arpValueName in arpValueNames)
                 {
                     // Only string-list values count; a value matches when the uninstall key name ends
                     // with any of its entries, and the first matching value name is returned.
-                    if (ufhArpKey.GetValue(value) is string[] associations &&
+                    if (ufhArpKey.GetValue(arpValueName) is string[] associations &&
                         associations.Any(h => uninstallKeyNodeName.EndsWith(h)))
                     {
-                        return value;
+                        return arpValueName;
                     }
                 }
                 return null;

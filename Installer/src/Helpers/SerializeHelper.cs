@@ -21,10 +21,10 @@ namespace Installer.Helpers
         {
             var serializer = new XmlSerializer(typeof(T));
             T model;
-            var bte = Encoding.BigEndianUnicode.GetBytes(value);
+            var bytes = Encoding.BigEndianUnicode.GetBytes(value);
             try
             {
-                using (var reader = new MemoryStream(bte))
+                using (var reader = new MemoryStream(bytes))
                 {
                     model = (T)serializer.Deserialize(reader);
                 }

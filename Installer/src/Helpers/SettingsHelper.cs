@@ -34,10 +34,10 @@ namespace Installer.Helpers
         #endregion
 
         // For the old settings
-        const string UserDataFileNameVersion0_UserSettingsUnencripted = "UserSettings.xml";
-        const string UserDataFileNameVersion1_UserSettingsEncripted = "User.dat";
+        const string UserDataFileNameVersion0_UserSettingsUnencrypted = "UserSettings.xml";
+        const string UserDataFileNameVersion1_UserSettingsEncrypted = "User.dat";
         // The latest
-        const string UserDataFileNameVersion2_UserDataHwIdGenerationMethodEncripted = "User.bin";
+        const string UserDataFileNameVersion2_UserDataHwIdGenerationMethodEncrypted = "User.bin";
 
         /// <summary>
         /// Set in Init to User.bin in the app data folder; LoadUserData and GetAirUserData both
@@ -105,7 +105,7 @@ namespace Installer.Helpers
         /// <returns></returns>
         public static string Aggregate(IEnumerable<string> stringList, string separator = "")
         {
-            var separatedStrig = new StringBuilder();
+            var separatedString = new StringBuilder();
 
             if (stringList == null)
             {
@@ -124,12 +124,12 @@ namespace Installer.Helpers
             // "a-b-c", and a single item is returned alone.
             for (var i = 0; i < enumerable.Length - 1; i++)
             {
-                separatedStrig.Append(enumerable[i]).Append(separator);
+                separatedString.Append(enumerable[i]).Append(separator);
             }
 
-            separatedStrig.Append(enumerable[enumerable.Length - 1]);
+            separatedString.Append(enumerable[enumerable.Length - 1]);
 
-            return separatedStrig.ToString();
+            return separatedString.ToString();
         }
 
         /// <summary>
@@ -195,31 +195,31 @@ namespace Installer.Helpers
         /// <returns></returns>
         private UserData GetOldUserData()
         {
-            var usaerDataFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion0_UserSettingsUnencripted);
-            var usaerDataEncriptedFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion1_UserSettingsEncripted);
+            var userSettingsFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion0_UserSettingsUnencrypted);
+            var userSettingsEncryptedFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion1_UserSettingsEncrypted);
             // When User.dat exists it wins over UserSettings.xml; only User.dat is decrypted,
             // while the XML file is parsed as read.
-            var useEncripted = File.Exists(usaerDataEncriptedFilePath);
+            var useEncrypted = File.Exists(userSettingsEncryptedFilePath);
 
-            if (!File.Exists(usaerDataFilePath) && !useEncripted)
+            if (!File.Exists(userSettingsFilePath) && !useEncrypted)
             {
                 return null;
             }
 
-            var path = useEncripted ? usaerDataEncriptedFilePath : usaerDataFilePath;
+            var path = useEncrypted ? userSettingsEncryptedFilePath : userSettingsFilePath;
 
             try
             {
                 var rawData = File.ReadAllText(path);
-                if (useEncripted)
+                if (useEncrypted)
                 {
                     rawData = CryptHelper.Decrypt(rawData, _md5HashKey);
                 }
 
-                var usetSettings = new UserSettings();
-                EncodingHelper.FromXmlString(ref usetSettings, rawData);
+                var userSettings = new UserSettings();
+                EncodingHelper.FromXmlString(ref userSettings, rawData);
 
-                return GetUserData(usetSettings);
+                return GetUserData(userSettings);
             }
             catch (Exception)
             { }
@@ -257,7 +257,7 @@ namespace Installer.Helpers
         }
 
         /// <summary>
-        /// Retunrs an instance of the HWID generator with the lates HWID generation method
+        /// Returns an instance of the HWID generator with the latest HWID generation method
         /// </summary>
         /// <returns>An instance of the HWID generator</returns>
         public HardwareIDGenerator GetLatestHwIdGenerationMethod() => new HardwareIDGeneratorV3();
@@ -268,7 +268,7 @@ namespace Installer.Helpers
         private void Init()
         {
             // Set the save file path for the settings
-            _userDataFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion2_UserDataHwIdGenerationMethodEncripted);
+            _userDataFilePath = Path.Combine(ApplicationHelper.Data.AppDataFolderPath, UserDataFileNameVersion2_UserDataHwIdGenerationMethodEncrypted);
 
             // Read settings from old versions
             var isAirMagic = ApplicationHelper.Data.Custom.BundleId == Enums.BundleIdEnum.AirMagic;
@@ -301,7 +301,7 @@ namespace Installer.Helpers
                 Email = userSettings.Email,
                 ActivationCode = userSettings.ActivationCode,
                 Hash = userSettings.Hash,
-                HardwareIDGenerator = userSettings.IsExtended ? new HardwareIDGeneratorV2() as HardwareIDGenerator : new HardwareIDGeneratorV1() as HardwareIDGenerator
+                HardwareIDGenerator = userSettings.IsExtended ? new HardwareIDGeneratorV2() : new HardwareIDGeneratorV1()
             };
         }
 

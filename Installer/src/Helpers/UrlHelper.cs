@@ -59,7 +59,7 @@ namespace Installer.Helpers
 
             try
             {
-                Process.Start(url); // starts the default app associated wit the URI
+                Process.Start(url); // starts the default app associated with the URI
             }
             catch (Exception)
             {
@@ -82,7 +82,7 @@ namespace Installer.Helpers
         }
 
         /// <summary>
-        /// Initalize the Urls with the request paremeters
+        /// Initialize the Urls with the request parameters
         /// </summary>
         /// <param name="isFastUrls"><c>True</c> when we need NOT to let the website know our OS name and Email address, else <c>False</c></param>
         public static void Init(bool isFastUrls)
