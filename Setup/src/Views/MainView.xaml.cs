@@ -22,7 +22,7 @@ namespace Luminar3_Setup.Views
             return ShowDialog();
         }
 
-        private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
         }
