@@ -684,7 +684,7 @@ namespace Installer.Helpers
             regKey.SetValue("URLInfoAbout", data.URLInfoAbout);
             regKey.SetValue("URLUpdateInfo", data.URLUpdateInfo);
             // Privileges
-            regKey.SetValue("NoRapair", 0, RegistryValueKind.DWord);
+            regKey.SetValue("NoRepair", 0, RegistryValueKind.DWord);
             // InstallDate
             regKey.SetValue("InstallDate", installDate);
             // Close the key
